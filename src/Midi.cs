@@ -1,0 +1,6 @@
+namespace DradeTia {
+    class Midi {
+        public Midi() {
+        }
+    }
+}
