@@ -108,7 +108,7 @@ namespace DradeTia
                 // bank is written to the current preset.
                 CurrentDevice.SendCommand(
                     new byte[] { 0x26, 0xd1, rawBankData[32], rawBankData[34], rawBankData[36], rawBankData[38], rawBankData[40] }
-                    , false);
+                    );
                 CurrentDevice.WriteRawDataToDevice((DataBankID)CurrentDevice.CurrentPreset.ID, rawBankData);
             }
         }

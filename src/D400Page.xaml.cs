@@ -14,7 +14,6 @@ using System.Windows.Shapes;
 using System.Windows.Automation;
 using Microsoft.Win32;
 using DradeTia;
-using DradeTia.Management;
 using DradeTia.Properties;
 using DradeTia.Views;
 

@@ -98,7 +98,7 @@ namespace DradeTia
         {
             CurrentDevice.SendCommand(
                 new byte[] { 0x26, 0xd2, rawBankData[42], rawBankData[44], rawBankData[46], rawBankData[48], rawBankData[50] }
-                , false);
+                );
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace DradeTia
 
         private void BtnTestDrop_Click(object sender, RoutedEventArgs e)
         {
-            CurrentDevice.SendCommand(new byte[] { 0x0A, 0x20 }, false);
+            CurrentDevice.SendCommand(new byte[] { 0x0A, 0x20 });
         }
     }
 }

@@ -376,7 +376,7 @@ namespace DradeTia
         /// contains it. A shorter or blank search shows everything. A null ReadableName throws
         /// inside the try and hides that item.
         /// </summary>
-        public bool LsFilter(Object o)
+        public virtual bool LsFilter(Object o)
         {
             var item = o as KeyElement;
             if (item == null)

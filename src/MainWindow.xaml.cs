@@ -580,22 +580,6 @@ namespace DradeTia
             }
         }
     }
-    class ControlPoint
-    {
-        public double X, Y, Weight;
-
-        public ControlPoint(double x, double y, double weight)
-        {
-            X = x;
-            Y = y;
-            Weight = weight;
-        }
-
-        /// <summary>
-        /// The weight defaults to 1.
-        /// </summary>
-        public ControlPoint(double x, double y) : this(x, y, 1) { }
-    }
 
  
 

@@ -6,6 +6,7 @@ using System.Resources;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using Microsoft.Win32;
+using DradeTia.Resources;
 
 namespace DradeTia
 {
@@ -182,7 +183,7 @@ namespace DradeTia
                             state = "Normally Opened";
                             break;
                         case 0x03:
-                            state = Resources.Texts.tPedalsDlgWaitingFor;
+                            state = Texts.tPedalsDlgWaitingFor;
                             break;
                     }
 

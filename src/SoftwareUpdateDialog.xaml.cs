@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Windows;
 using System.Windows.Controls;
+using DradeTia.Resources;
 
 namespace DradeTia
 {
@@ -51,7 +52,7 @@ namespace DradeTia
             // = 1.2.
             currentVersionDouble = v.Major + v.Minor / 10.0;
 
-            TxtCurrentVersion.Text = Resources.Texts.sCurrentVersion + ": " + v.Major.ToString() + "." + v.Minor.ToString();
+            TxtCurrentVersion.Text = Texts.sCurrentVersion + ": " + v.Major.ToString() + "." + v.Minor.ToString();
         }
 
         private void CheckForNewVerion()
@@ -62,7 +63,7 @@ namespace DradeTia
             // earlier reply.
             updateLink = "";
 
-            TxtStatus.Text = Resources.Texts.sSoftwareUpdateDlgChecking;
+            TxtStatus.Text = Texts.sSoftwareUpdateDlgChecking;
             TxtStatus.Visibility = Visibility.Visible;
             PrBStatus.Visibility = Visibility.Visible;
 
@@ -123,7 +124,7 @@ namespace DradeTia
 
             if (newVersionAvail)
             {
-                TxtStatus.Text = Resources.Texts.sSoftwareUpdateDlgNewVersionAvail;
+                TxtStatus.Text = Texts.sSoftwareUpdateDlgNewVersionAvail;
                 // A newer version without a link still shows the message but leaves Update
                 // disabled.
                 if (!String.IsNullOrWhiteSpace(updateLink))
@@ -135,11 +136,11 @@ namespace DradeTia
             {
                 if (dataReceived)
                 {
-                    TxtStatus.Text = Resources.Texts.sSoftwareUpdateDlgAlreadyNewest;
+                    TxtStatus.Text = Texts.sSoftwareUpdateDlgAlreadyNewest;
                 }
                 else
                 {
-                    TxtStatus.Text = Resources.Texts.sSoftwareUpdateDlgErrorLater;
+                    TxtStatus.Text = Texts.sSoftwareUpdateDlgErrorLater;
                 }
             }
 

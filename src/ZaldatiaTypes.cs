@@ -32,6 +32,34 @@ namespace DradeTia
 		WaitingForNormalMode
 	}
 
+	/// <summary>
+	/// The EQ encoders' MIDI numbers as they arrive from the unit: turns come as controllers, a
+	/// click (toggle the band) and a double click (step its mode) as notes.
+	/// </summary>
+	public enum D400MidiIn : byte
+	{
+		Filter1Freq = DeviceConsts.D400Consts.IDEncoderFreq1,
+		Filter1Gain = DeviceConsts.D400Consts.IDEncoderGain1,
+		Filter1Width = DeviceConsts.D400Consts.IDEncoderWidth1,
+		Filter1Toggle = DeviceConsts.D400Consts.IDKnobEncoderClickEQ1,
+		Filter1Mode = DeviceConsts.D400Consts.IDKnobEncoderClickDblEQ1,
+		Filter2Freq = DeviceConsts.D400Consts.IDEncoderFreq2,
+		Filter2Gain = DeviceConsts.D400Consts.IDEncoderGain2,
+		Filter2Width = DeviceConsts.D400Consts.IDEncoderWidth2,
+		Filter2Toggle = DeviceConsts.D400Consts.IDKnobEncoderClickEQ2,
+		Filter2Mode = DeviceConsts.D400Consts.IDKnobEncoderClickDblEQ2,
+		Filter3Freq = DeviceConsts.D400Consts.IDEncoderFreq3,
+		Filter3Gain = DeviceConsts.D400Consts.IDEncoderGain3,
+		Filter3Width = DeviceConsts.D400Consts.IDEncoderWidth3,
+		Filter3Toggle = DeviceConsts.D400Consts.IDKnobEncoderClickEQ3,
+		Filter3Mode = DeviceConsts.D400Consts.IDKnobEncoderClickDblEQ3,
+		Filter4Freq = DeviceConsts.D400Consts.IDEncoderFreq4,
+		Filter4Gain = DeviceConsts.D400Consts.IDEncoderGain4,
+		Filter4Width = DeviceConsts.D400Consts.IDEncoderWidth4,
+		Filter4Toggle = DeviceConsts.D400Consts.IDKnobEncoderClickEQ4,
+		Filter4Mode = DeviceConsts.D400Consts.IDKnobEncoderClickDblEQ4
+	}
+
 	public enum DataBankID
 	{
 		FlashBank1Start,
@@ -77,6 +105,14 @@ namespace DradeTia
 		TopRight,
 		BottomLeft,
 		BottomRight
+	}
+
+	/// <summary>
+	/// The velocity byte of a key's note.
+	/// </summary>
+	public enum MidiDataType : byte
+	{
+		Press = DeviceConsts.D400Consts.SwitchIsPressed
 	}
 
 	/// <summary>
