@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Security.Cryptography;
 using System.IO;
-using System.Windows;
 
 namespace DradeTia
 {
