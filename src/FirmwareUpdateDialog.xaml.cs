@@ -54,8 +54,8 @@ namespace DradeTia
         byte[][] readFirmwareRaw = new byte[0x80][];
         byte[][] firmwareToWriteRaw = new byte[0x80][];
 
-        int ThisFirmwareReadStart = FlashBankMainCodeStart;
-        int ThisFirmwareReadEnd = FlashBankAllOptionsEnd;
+        int ThisFirmwareReadStart = FlashBankMainCodeStartNo;
+        int ThisFirmwareReadEnd = FlashBankAllOptionsEndNo;
         #endregion
 
         #region INIT
@@ -298,7 +298,15 @@ namespace DradeTia
             string md5_fileVerification = LinesArray[LinesArray.Length - 1];
             myFileText = myFileText.Replace(Environment.NewLine + md5_fileVerification, "");
 
-            myFileText = Crypto.DecryptString(myFileText);
+            try
+            {
+                myFileText = Crypto.DecryptString(myFileText);
+            }
+            catch
+            {
+                AppendToOutput(Texts.sFirmUpFileCorrupt, false);
+                return false;
+            }
 
             if (!Crypto.CompareHashes(md5_fileVerification, Crypto.GetMD5Hash(myFileText)))
             {
@@ -671,6 +679,7 @@ namespace DradeTia
 
         private void BtnWrite_Click(object sender, RoutedEventArgs e)
         {
+            CurrentState = CurrentFirmwareUpdateState.WaitingForWrite;
             WriteFirmwareStart();
         }
 

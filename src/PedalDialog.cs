@@ -126,6 +126,7 @@ namespace DradeTia
 
                 default:
                     RadBtnSustainPlugnPlay.IsChecked = true;
+                    RefreshPedals();
                     break;
             }
 
@@ -134,8 +135,6 @@ namespace DradeTia
             {
                 ChkExpreschnInvert.IsChecked = true;
             }
-
-            RefreshPedals();
 
             EnableConfigKnobs(true);
         }

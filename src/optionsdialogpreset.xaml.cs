@@ -476,7 +476,7 @@ namespace DradeTia
             }
 
             //Save to device
-            Save(false);
+            Save(true);
 
             return true;
         }

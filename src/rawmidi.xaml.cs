@@ -71,12 +71,29 @@ namespace DradeTia
 
         public bool LsFilter(object o)
         {
-            // Only the SysEx box decides here. Messages whose Data is not exactly 5 bytes are
-            // hidden while it is cleared, and 5-byte messages always pass.
+            // Messages whose Data is not exactly 5 bytes are hidden while the SysEx box is
+            // cleared. A MIDI message is hidden while the box of its type is cleared; other
+            // 5-byte messages always pass.
             if((o as ComMessage).Data.Length != 5)
             {
                 if(ChkSysEx.IsChecked.Value == false)
                     return false;
+            }
+
+            MidiMessage midiMsg = (o as ComMessage).MidiMsg;
+            if (midiMsg != null)
+            {
+                switch (midiMsg.Type)
+                {
+                    case MidiMessageType.NoteOn:
+                        return ChkNoteOn.IsChecked.Value;
+                    case MidiMessageType.NoteOff:
+                        return ChkNoteOff.IsChecked.Value;
+                    case MidiMessageType.Controller:
+                        return ChkController.IsChecked.Value;
+                    case MidiMessageType.PitchBend:
+                        return ChkPitchBend.IsChecked.Value;
+                }
             }
 
             return true;
