@@ -97,6 +97,12 @@ namespace DradeTia
             }
 
             TestModeActivate(false,false,true); // erstmal aus
+
+            if (CurrentDevice.connectionState == ConnectionState.Connected)
+            {
+                currentDevice_ConnectionStateChanged(ConnectionState.Connected);
+                CurrentDevice_ActivePresetChanged(CurrentDevice.CurrentPreset);
+            }
         }
 
         private void CurrentDevice_HIDMessageReceived(ComMessage Message)

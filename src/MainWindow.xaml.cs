@@ -363,6 +363,8 @@ namespace DradeTia
             Storyboard sb2 = (Storyboard)FindResource("D400ScreenVanish");
             (sb2.Children[0] as DoubleAnimationUsingKeyFrames).KeyFrames[1].Value = (ActualWidth + 200);
             BeginStoryboard(sb2);
+
+            listBoxDevices.SelectedItem = null;
         }
        
         /// <summary>
@@ -530,6 +532,7 @@ namespace DradeTia
 
                 // A new page is created on every selection, so it never carries state over from an
                 // earlier unit.
+                (FrameDevice.Content as D400Page)?.Close();
                 FrameDevice.Content = new D400Page(listBoxDevices.SelectedItem as Device);
             }
             BringToFront();
