@@ -76,12 +76,12 @@ namespace DradeTia
             CurrentDevice.ConnectionStateChanged += CurrentDevice_ConnectionStateChanged;
             CurrentDevice.HIDMessageReceived += CurrentDevice_HIDMessageReceived;
 
+            TxBOutput.Text = Texts.sFirmUpWarning + System.Environment.NewLine + System.Environment.NewLine;
+
             if (openedBecauseInUpdateMode)
                 DeviceConnectedInUpdateMode();
             else
                 CheckFirmwareAndVersion();
-
-            TxBOutput.Text = Texts.sFirmUpWarning + System.Environment.NewLine + System.Environment.NewLine;
 
             if (System.Diagnostics.Debugger.IsAttached)
                 AppendToOutput("Ohne Debugger!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!", false);

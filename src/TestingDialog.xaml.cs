@@ -597,12 +597,16 @@ namespace DradeTia
         }
 
         /// <summary>
-        /// Stops only the LED ring timer and clears the LEDs; the worst-case, fader run and sine
-        /// timers are not stopped here. Returning true lets the close proceed.
+        /// Stops all test timers, stops listening to the device and clears the LEDs. Returning
+        /// true lets the close proceed.
         /// </summary>
         public override bool Close(bool forced)
         {
             dtLedRingTest.Stop();
+            dtWorstCase.Stop();
+            dtFaderFahrTest.Stop();
+            dtFaderFahrSin.Stop();
+            CurrentDevice.MidiMessageReceived -= CurrentDevice_MidiMessageReceived;
             ResetIt();
             return true;
         }

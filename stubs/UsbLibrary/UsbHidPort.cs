@@ -83,12 +83,14 @@ namespace UsbLibrary
 
         /// <summary>
         /// Writes one output report: report id 0, then the bytes, padded to the report length.
+        /// A write that fails is dropped, as a failed read is.
         /// </summary>
         public void SendData(byte[] data)
         {
             byte[] report = new byte[outputLength];
             Array.Copy(data, 0, report, 1, data.Length);
-            stream.Write(report);
+            try { stream.Write(report); }
+            catch { } // the device is gone; the caller's watchdog reports it
         }
 
         public void Dispose()
