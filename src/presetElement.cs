@@ -52,9 +52,10 @@ namespace DradeTia
                 try
                 {
                     //Find end of string
-                    int pos = 0;
-                    // The first 0xFF 0xFF pair marks the end of the name.
-                    for (int i = 0; i < EncodedName.Length - 1; i++)
+                    int pos = EncodedName.Length;
+                    // The first 0xFF 0xFF character marks the end of the name; a name of 60 bytes
+                    // has none and runs to the end.
+                    for (int i = 0; i < EncodedName.Length - 1; i += 2)
                     {
                         if (EncodedName[i] == 0xFF && EncodedName[i + 1] == 0xFF)
                         {
@@ -62,7 +63,7 @@ namespace DradeTia
                             break;
                         }
                     }
-                    //If no pos found leave empty
+                    //Marker at the start leaves empty
                     if (pos != 0)
                     {
                         //Interpret bytes as string

@@ -33,5 +33,20 @@ namespace DradeTia.Tests
             Assert.Equal("Or", preset.Name);
             Assert.All(preset.EncodedName[4..], b => Assert.Equal(0xFF, b));
         }
+
+        [Fact]
+        public void FullFieldAndCharacterWithFFHighByteReadBack()
+        {
+            PresetElement preset = new PresetElement();
+
+            // 30 characters fill all 60 bytes, leaving no room for the end marker.
+            string full = new string('y', 30);
+            Assert.True(preset.SetName(full));
+            Assert.Equal(full, preset.Name);
+
+            // Fullwidth A is U+FF21, bytes 21 FF: with the padding it makes an FF FF pair at an odd offset.
+            Assert.True(preset.SetName("B\uFF21"));
+            Assert.Equal("B\uFF21", preset.Name);
+        }
     }
 }
