@@ -335,7 +335,7 @@ namespace DradeTia
                                 lsPresets.First(x => x.ID == tmp).IsActive = true;
                                 if (!firstRead && DefaultPresetChanged != null && data[6] == 1)
                                 {
-                                    DefaultPresetChanged(CurrentPreset);
+                                    DefaultPresetChanged(lsPresets.First(x => x.ID == tmp));
                                 }
                                 tmp = data[5];
                                 if (tmp >= 15 || tmp < 0)
@@ -809,7 +809,8 @@ namespace DradeTia
         #region DataReadSave
 
         /// <summary>
-        /// Resets retry counts for all banks, then requests chunk 0.
+        /// Resets retry counts for all banks and the received flags of this one, then requests
+        /// chunk 0.
         /// </summary>
         public void ReadBank(DataBankID dB)
         {
@@ -819,6 +820,7 @@ namespace DradeTia
                 {
                     RawData[i].ErrorCount = 0;
                 }
+                Array.Clear(RawData[(int)dB].DataRead, 0, RawData[(int)dB].Size);
             }
             KickOffDataBankRead(dB, 0);
         }
@@ -831,6 +833,7 @@ namespace DradeTia
                 {
                     RawDataAll[i].ErrorCount = 0;
                 }
+                Array.Clear(RawDataAll[startAddress].DataRead, 0, RawDataAll[startAddress].Size);
             }
             KickOffDataBankRead(startAddress, 0);
         }
