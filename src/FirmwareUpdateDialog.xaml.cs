@@ -294,6 +294,11 @@ namespace DradeTia
             }
 
             var LinesArray = myFileText.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            if (LinesArray.Length == 0)
+            {
+                AppendToOutput(Texts.sFirmUpFileCorrupt, false);
+                return false;
+            }
 
             string md5_fileVerification = LinesArray[LinesArray.Length - 1];
             myFileText = myFileText.Replace(Environment.NewLine + md5_fileVerification, "");
@@ -430,7 +435,7 @@ namespace DradeTia
                     }
                 }
             }
-            catch { ; }
+            catch { failed = true; } //a bank only on one side
 
             if (failed)
                 AppendToOutput(Texts.sFirmUpCheckFailedTryAgain, false);
