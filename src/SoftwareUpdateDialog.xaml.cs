@@ -74,20 +74,24 @@ namespace DradeTia
             webClient.Timeout = 7000;
 
             webClient.DownloadStringCompleted += webClient_DownloadStringCompleted;
-            webClient.DownloadStringAsync(new Uri("http://updates.example/update.php"));
+            webClient.DownloadStringAsync(new Uri("https://updates.example/update.php"));
         }
 
         void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Cancelled)
             {
+                ResetUI();
                 TxtNoInternet.Visibility = Visibility.Visible;
+                BtnTryAgain.Visibility = Visibility.Visible;
                 return;
             }
 
             if (e.Error != null)
             {
+                ResetUI();
                 TxtNoInternet.Visibility = Visibility.Visible;
+                BtnTryAgain.Visibility = Visibility.Visible;
                 return;
             }
 
