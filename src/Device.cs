@@ -120,9 +120,8 @@ namespace DradeTia
         }
         private void HIDDevice_Removed()
         {
+            // The IsAttached setter raises Removed.
             this.IsAttached = false;
-            if (this.Removed != null)
-                this.Removed(this);
         }
         #endregion
 

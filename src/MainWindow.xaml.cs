@@ -210,7 +210,7 @@ namespace DradeTia
                     // Every message is passed to usbDev, which picks out the device-change
                     // notifications. handled is never set and zero is returned, so WPF goes on to
                     // process each message normally.
-                    usbDev.ParseMessages(msg, wParam.ToInt32());
+                    usbDev.ParseMessages(msg, (int)wParam.ToInt64());
                     return IntPtr.Zero;
         }
 

@@ -630,6 +630,7 @@ namespace DradeTia
             // Putting the counter back to 0 restarts the fader/ring-move cycle from its beginning.
             CurrWorstTestCnt = 0;
             CurrentDevice.AllLedsOff();
+            Array.Clear(switchState, 0, switchState.Length);
         }
 
         /// <summary>
@@ -736,18 +737,18 @@ namespace DradeTia
             }
         }
         /// <summary>
-        /// The array holds the last on/off state sent for each note number, so note numbers must
-        /// stay within 0..255. The state is shared across all extensions.
+        /// The array holds the last on/off state sent for each extension and note number, so note
+        /// numbers must stay within 0..255.
         /// </summary>
-        bool[] switchState = new bool[256];
+        bool[,] switchState = new bool[8, 256];
         /// <summary>
         /// Flips the stored state and sends it as the velocity of a note-on (1 for on, 0 for off).
         /// fromButton and splashOnly are not read in this method.
         /// </summary>
         private void ToggleSwitchLight(int switchHex, int exID = 0, bool fromButton = false, bool splashOnly = false)
         {
-            switchState[switchHex] = !switchState[switchHex];
-            CurrentDevice.SendMessage(MidiMessageType.NoteOn, switchHex, Convert.ToInt32(switchState[switchHex]), 0, exID);
+            switchState[exID, switchHex] = !switchState[exID, switchHex];
+            CurrentDevice.SendMessage(MidiMessageType.NoteOn, switchHex, Convert.ToInt32(switchState[exID, switchHex]), 0, exID);
         }
         /// <summary>
         /// Sets the state directly instead of flipping it. The same on/off velocity convention
@@ -755,8 +756,8 @@ namespace DradeTia
         /// </summary>
         private void TurnLight(int switchHex, int exID = 0, bool state = false)
         {
-            switchState[switchHex] = state;
-            CurrentDevice.SendMessage(MidiMessageType.NoteOn, switchHex, Convert.ToInt32(switchState[switchHex]), 0, exID);
+            switchState[exID, switchHex] = state;
+            CurrentDevice.SendMessage(MidiMessageType.NoteOn, switchHex, Convert.ToInt32(switchState[exID, switchHex]), 0, exID);
         }
 
         private void SwitchKnobLED()

@@ -459,12 +459,14 @@ namespace DradeTia
                 // A bank is exactly 1024 bytes, which is 2048 hex characters.
                 if (dat.Length != 1024 * 2) { throw new Exception(); }
 
-                //Convert
+                //Convert, into the loaded bank only once every byte parsed
+                byte[] imported = new byte[1024];
                 for(int i = 0; i < 1024; i++)
                 {
                     string conv = dat[i * 2].ToString() + dat[i * 2 + 1].ToString();
-                    rawBankData[i] = (byte)int.Parse(conv, System.Globalization.NumberStyles.HexNumber);
+                    imported[i] = (byte)int.Parse(conv, System.Globalization.NumberStyles.HexNumber);
                 }
+                imported.CopyTo(rawBankData, 0);
 
                 // Setting the text runs TextChanged, which validates the name before Save uses it.
                 TxBName.Text = name;
