@@ -678,11 +678,6 @@ namespace DradeTia
 
             foreach (KeyElement kel in ls)
             {
-                if (kel.InternalID == 0x23)
-                {
-                    kel.InternalID = kel.InternalID;
-                }
-
                 byte msgType = (byte)kel.MessageType;
 
                 // A null IsDoubleClickEnabled leaves the flag cleared. Only true sets bit 4, so
@@ -712,20 +707,14 @@ namespace DradeTia
                         {
                             case MidiMessageTypeKnob.NoteOn:
                             rawData[kel.LEDValue + 0x40] = (byte)kel.RawPosLED;
-                            if (kel.LEDValue + 0x40 == 0x40 + 128)
-                                kel.InternalID = kel.InternalID;
                             break;
 
                             case MidiMessageTypeKnob.NoteOff:
                             rawData[kel.LEDValue + 0x40 + 128] = (byte)kel.RawPosLED;
-                            if (kel.LEDValue + 0x40 + 128 == 0x40 + 128)
-                                kel.InternalID = kel.InternalID;
                             break;
 
                         case MidiMessageTypeKnob.Controller:
                             rawData[kel.LEDValue + 0x340] = (byte)kel.RawPosLED;
-                            if (kel.LEDValue + 0x340 == 0x40 + 128)
-                                kel.InternalID = kel.InternalID;
                             break;
                     }                                                       
                 }
@@ -893,8 +882,7 @@ namespace DradeTia
         /// </summary>
         public static byte[] GetMidiValueList()
         {
-            byte[] arr = null;
-            arr = new byte[129];
+            byte[] arr = new byte[129];
             // The loop uses byte i with i < 129, which ends at 129 without wrapping around.
             for (byte i = 0; i < 129; i++)
             {
