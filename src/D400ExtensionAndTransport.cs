@@ -323,8 +323,6 @@ namespace DradeTia
         /// </summary>
         private void SendFaderPos(double pos, int faderNo)
         {
-            pos = (int)pos;
-
             int nPos = (int)pos * 4;
 
             Main.SendMessage(MidiMessageType.PitchBend, nPos, 0, faderNo - 1, ID);
@@ -806,37 +804,37 @@ namespace DradeTia
             if (lsRings == null)
                 lsRings = new ObservableCollection<LedRingElement>();
             lsRings.Clear();
-            lsRings.Add(new LedRingElement(3, Main) { ReadableName = $"Vol", GroupeName = $"{Texts.sMisc}", HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(4, Main) { ReadableName = $"Vol {Texts.sDown}", GroupeName = $"{Texts.sMisc}", CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(5, Main) { ReadableName = $"Pan", GroupeName = $"{Texts.sMisc}", HasLedRing = true });
-            lsRings.Add(new LedRingElement(6, Main) { ReadableName = $"Pan {Texts.sDown}", GroupeName = $"{Texts.sMisc}", CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(1, Main) { ReadableName = $"Jog", GroupeName = $"{Texts.sMisc}", MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(2, Main) { ReadableName = $"Shuttle", GroupeName = $"{Texts.sMisc}", MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(3, Main) { ReadableName = "Vol", GroupeName = Texts.sMisc, HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(4, Main) { ReadableName = $"Vol {Texts.sDown}", GroupeName = Texts.sMisc, CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(5, Main) { ReadableName = "Pan", GroupeName = Texts.sMisc, HasLedRing = true });
+            lsRings.Add(new LedRingElement(6, Main) { ReadableName = $"Pan {Texts.sDown}", GroupeName = Texts.sMisc, CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(1, Main) { ReadableName = "Jog", GroupeName = Texts.sMisc, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(2, Main) { ReadableName = "Shuttle", GroupeName = Texts.sMisc, MaybeNotAvailable = true });
 
             lsRings.Add(new LedRingElement(16, Main) { ReadableName = $"1 / North {Texts.sUp}", GroupeName = "Assignable North", HasLedRing = true });
             lsRings.Add(new LedRingElement(17, Main) { ReadableName = $"2 / North {Texts.sDown}", GroupeName = "Assignable North", CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(18, Main) { ReadableName = $"3", GroupeName = "Assignable North", HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(19, Main) { ReadableName = $"4", GroupeName = "Assignable North", HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(18, Main) { ReadableName = "3", GroupeName = "Assignable North", HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(19, Main) { ReadableName = "4", GroupeName = "Assignable North", HasLedRing = true, MaybeNotAvailable = true });
 
             lsRings.Add(new LedRingElement(32, Main) { ReadableName = $"5 / South {Texts.sUp}", GroupeName = "Assignable South", HasLedRing = true });
             lsRings.Add(new LedRingElement(33, Main) { ReadableName = $"6 / South {Texts.sDown}", GroupeName = "Assignable South", CanBeEnabled = true, HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(34, Main) { ReadableName = $"7", GroupeName = "Assignable South", HasLedRing = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(35, Main) { ReadableName = $"8", GroupeName = "Assignable South", HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(34, Main) { ReadableName = "7", GroupeName = "Assignable South", HasLedRing = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(35, Main) { ReadableName = "8", GroupeName = "Assignable South", HasLedRing = true, MaybeNotAvailable = true });
 
-            lsRings.Add(new LedRingElement(48, Main) { ReadableName = $"Freq 1 / 1 {Texts.sUp}", GroupeName = $"EQ" });
-            lsRings.Add(new LedRingElement(50, Main) { ReadableName = $"Freq 2 / 2 {Texts.sUp}", GroupeName = $"EQ" });
-            lsRings.Add(new LedRingElement(52, Main) { ReadableName = $"Freq 3 / 3 {Texts.sUp}", GroupeName = $"EQ" });
-            lsRings.Add(new LedRingElement(54, Main) { ReadableName = $"Freq 4 / 4 {Texts.sUp}", GroupeName = $"EQ" });
+            lsRings.Add(new LedRingElement(48, Main) { ReadableName = $"Freq 1 / 1 {Texts.sUp}", GroupeName = "EQ" });
+            lsRings.Add(new LedRingElement(50, Main) { ReadableName = $"Freq 2 / 2 {Texts.sUp}", GroupeName = "EQ" });
+            lsRings.Add(new LedRingElement(52, Main) { ReadableName = $"Freq 3 / 3 {Texts.sUp}", GroupeName = "EQ" });
+            lsRings.Add(new LedRingElement(54, Main) { ReadableName = $"Freq 4 / 4 {Texts.sUp}", GroupeName = "EQ" });
 
-            lsRings.Add(new LedRingElement(49, Main) { ReadableName = $"Gain 1 / 1 {Texts.sDown}", GroupeName = $"EQ", CanBeEnabled = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(51, Main) { ReadableName = $"Gain 2 / 2 {Texts.sDown}", GroupeName = $"EQ", CanBeEnabled = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(53, Main) { ReadableName = $"Gain 3 / 3 {Texts.sDown}", GroupeName = $"EQ", CanBeEnabled = true, MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(55, Main) { ReadableName = $"Gain 4 / 4 {Texts.sDown}", GroupeName = $"EQ", CanBeEnabled = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(49, Main) { ReadableName = $"Gain 1 / 1 {Texts.sDown}", GroupeName = "EQ", CanBeEnabled = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(51, Main) { ReadableName = $"Gain 2 / 2 {Texts.sDown}", GroupeName = "EQ", CanBeEnabled = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(53, Main) { ReadableName = $"Gain 3 / 3 {Texts.sDown}", GroupeName = "EQ", CanBeEnabled = true, MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(55, Main) { ReadableName = $"Gain 4 / 4 {Texts.sDown}", GroupeName = "EQ", CanBeEnabled = true, MaybeNotAvailable = true });
 
-            lsRings.Add(new LedRingElement(56, Main) { ReadableName = $"Width 1", GroupeName = $"EQ", MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(57, Main) { ReadableName = $"Width 2", GroupeName = $"EQ", MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(58, Main) { ReadableName = $"Width 3", GroupeName = $"EQ", MaybeNotAvailable = true });
-            lsRings.Add(new LedRingElement(59, Main) { ReadableName = $"Width 4", GroupeName = $"EQ", MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(56, Main) { ReadableName = "Width 1", GroupeName = "EQ", MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(57, Main) { ReadableName = "Width 2", GroupeName = "EQ", MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(58, Main) { ReadableName = "Width 3", GroupeName = "EQ", MaybeNotAvailable = true });
+            lsRings.Add(new LedRingElement(59, Main) { ReadableName = "Width 4", GroupeName = "EQ", MaybeNotAvailable = true });
         }
         
         #endregion
