@@ -159,7 +159,7 @@ namespace DradeTia
             dtBankReadErrorDetection.Tick += dtBankReadErrorDetection_Tick;
 
             // Preset IDs run 0..14. The device replies clamp preset numbers to this range.
-            for (int i = 0; i < 15; i++)
+            for (int i = 0; i < DeviceConsts.D400Consts.PresetCount; i++)
             {
                 lsPresets.Add(new PresetElement() { ID = i });
             }
@@ -203,7 +203,6 @@ namespace DradeTia
             }
             ComMessage dataToSend = null;
 
-            bool Sent = false;
             if (Monitor.TryEnter(lockDmy))
             {
                 try
@@ -227,17 +226,14 @@ namespace DradeTia
                     Monitor.Exit(lockDmy);
                 }
                 SendHIDMessageIfAvailable();
-                if (!Sent)
-                {
-                    // MessageSent is raised on the UI thread after the lock is released.
-                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                // MessageSent is raised on the UI thread after the lock is released.
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (MessageSent != null)
                         {
-                            if (MessageSent != null)
-                            {
-                                MessageSent(dataToSend);
-                            }
-                        }));
-                }
+                            MessageSent(dataToSend);
+                        }
+                    }));
             }
         }
 
@@ -321,7 +317,7 @@ namespace DradeTia
                                 //global options
                                 int tmp = data[4];
                                 // Out-of-range preset numbers fall back to preset 0.
-                                if (tmp >= 15 || tmp < 0)
+                                if (tmp >= DeviceConsts.D400Consts.PresetCount || tmp < 0)
                                 {
                                     tmp = 0;
                                 }
@@ -338,7 +334,7 @@ namespace DradeTia
                                     DefaultPresetChanged(lsPresets.First(x => x.ID == tmp));
                                 }
                                 tmp = data[5];
-                                if (tmp >= 15 || tmp < 0)
+                                if (tmp >= DeviceConsts.D400Consts.PresetCount || tmp < 0)
                                 {
                                     tmp = 0;
                                 }
@@ -860,7 +856,7 @@ namespace DradeTia
                 }
             }
             dtBankReadErrorDetection.Stop();
-            RawDataAll[(int)startAddress].ReadingInProgress = true;
+            RawDataAll[startAddress].ReadingInProgress = true;
             SendCommand(new byte[] { 0x22, 58, startAddress, startPos });
             dtBankReadErrorDetection.Start();
         }
@@ -958,7 +954,7 @@ namespace DradeTia
                                 }
                             }
                         }
-                        RawDataAll[(int)tmpBank.IDRaw].ReadingInProgress = false;
+                        RawDataAll[tmpBank.IDRaw].ReadingInProgress = false;
                     }
                 }
             }
@@ -1010,8 +1006,8 @@ namespace DradeTia
                             BankRead((DataBankID)ID, RawData[ID].Data, false);
                         }
 
-                        // Bank 16 is taken as the preset-name bank and parsed into lsPresets.
-                        if (ID == 16)
+                        // The preset-name bank is parsed into lsPresets.
+                        if (ID == (int)DataBankID.FlashBankPresetNamesStart)
                         {
                             RawDataToPresetNames(RawData[ID].Data);
                         }
@@ -1045,7 +1041,7 @@ namespace DradeTia
         {
             try
             {
-                for (int PreCount = 0; PreCount < 15; PreCount++)
+                for (int PreCount = 0; PreCount < DeviceConsts.D400Consts.PresetCount; PreCount++)
                 {
                     for (int ByteCount = 0; ByteCount < 60; ByteCount++)
                     {
