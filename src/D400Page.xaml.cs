@@ -118,8 +118,7 @@ namespace DradeTia
                     // count.
                     if (Message.Data[3] == 0xa1)
                     {
-                        byte b = Message.Data[4];
-                        DisEnable1to8Knobs(b == 0);
+                        DisEnable1to8Knobs(Message.Data[4] == 0);
                     }
                     else if (Message.Data[3] == 0xa2)
                     {
@@ -127,8 +126,7 @@ namespace DradeTia
                     }
                     else if (Message.Data[3] == 0xa3)
                     {
-                        byte b = Message.Data[4];
-                        DisEnableEQShiftKnob(b == 0);
+                        DisEnableEQShiftKnob(Message.Data[4] == 0);
                     }
                 }
             }
@@ -380,17 +378,17 @@ namespace DradeTia
 
         private void ChangeButtonColor(int switchHex)
         {
-            // Always replaced by one of the two clones below. The clone keeps each button's brush
-            // separate from the shared resources.
-            RadialGradientBrush brush = new RadialGradientBrush();
+            // One of the two clones below. The clone keeps each button's brush separate from the
+            // shared resources.
+            RadialGradientBrush brush;
 
             if (switchState[switchHex] == true)
             {
-                brush = (Zeugs.BrushKnobLight).Clone();
+                brush = Zeugs.BrushKnobLight.Clone();
             }
             else
             {
-                brush = (Zeugs.BrushKnobNormal).Clone();
+                brush = Zeugs.BrushKnobNormal.Clone();
             }
             FrameworkElement element = LedIDToFrameworkElement(switchHex);
             if (element != null)
@@ -457,9 +455,7 @@ namespace DradeTia
             // others alone.
             foreach (FrameworkElement el in buttons)
             {
-                RadialGradientBrush brush = new RadialGradientBrush();
-                brush = (Zeugs.BrushKnobNormal).Clone();
-                (el as Button).Background = brush;
+                (el as Button).Background = Zeugs.BrushKnobNormal.Clone();
             }
         }
 
@@ -902,7 +898,7 @@ namespace DradeTia
             ShowPopup(dlg);
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void BtnKnobs_Click(object sender, RoutedEventArgs e)
         {
             KnobDialog dlg = new KnobDialog(CurrentDevice);
             ShowPopup(dlg);
@@ -981,7 +977,7 @@ namespace DradeTia
                 FramePopup.Navigate(null);
                 currentDialog = null;
             }
-            GridPopup.Visibility = Visibility.Collapsed; ;
+            GridPopup.Visibility = Visibility.Collapsed;
         }
 
         private void ShowPopup()

@@ -34,7 +34,7 @@ namespace DradeTia
             dtWorstCase.Interval = TimeSpan.FromMilliseconds(50);
             dtWorstCase.Tick += new EventHandler(dtWorstCase_Tick);
             dtFaderFahrTest.Interval = TimeSpan.FromMilliseconds(200);
-            dtFaderFahrTest.Tick += new EventHandler(dtFaderFahrTest_Tick); ;
+            dtFaderFahrTest.Tick += new EventHandler(dtFaderFahrTest_Tick);
             dtFaderFahrSin.Interval = TimeSpan.FromMilliseconds(12);
             dtFaderFahrSin.Tick += new EventHandler(dtFaderFahrSin_Tick);
             dtLedRingTest.Interval = TimeSpan.FromMilliseconds(200);
