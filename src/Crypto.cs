@@ -65,12 +65,10 @@ namespace DradeTia
         /// </summary>
         public static string DecryptString(string cipherText)
         {
-            string ret;
             byte[] cipherBytes = Convert.FromBase64String(cipherText);
             PasswordDeriveBytes pdb = new PasswordDeriveBytes("PASSWORD_PLACEHOLDER", new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 });
             byte[] decryptedData = DecryptString(cipherBytes, pdb.GetBytes(32), pdb.GetBytes(16));
-            ret = Encoding.Unicode.GetString(decryptedData);
-            return ret;
+            return Encoding.Unicode.GetString(decryptedData);
         }
 
         #endregion RijndaelEncryption

@@ -198,7 +198,7 @@ namespace DradeTia
 
             if (dataBank < ThisFirmwareReadEnd)
             {
-                dataBank = (byte)(dataBank + (byte)0x01);
+                dataBank = (byte)(dataBank + 1);
                 Thread.Sleep(88);
                 CurrentDevice.ReadBank(dataBank);
             }
@@ -330,11 +330,10 @@ namespace DradeTia
 
             try
             {
-                string version = (LinesArray[2].Replace("Firmware Version: ", ""));
+                string version = LinesArray[2].Replace("Firmware Version: ", "");
 
                 string theLine;
-                int i = 4;
-                for (i = 4; i < LinesArray.Length - 1; i++)
+                for (int i = 4; i < LinesArray.Length - 1; i++)
                 {
                     theLine = LinesArray[i];
                     if (theLine == "-")
@@ -512,7 +511,7 @@ namespace DradeTia
         {
             AppendToOutput("Verschl firmware...", true);
 
-            return (Crypto.EncryptString(txt));
+            return Crypto.EncryptString(txt);
         }
         #endregion
 

@@ -116,8 +116,7 @@ namespace DradeTia
             if (TxBName.Text != CurrentDevice.CurrentPreset.Name)
             {
                 //Save new name
-                string tmpName = TxBName.Text;
-                if (!CurrentDevice.CurrentPreset.SetName(tmpName))
+                if (!CurrentDevice.CurrentPreset.SetName(TxBName.Text))
                 {
                     // When importing, an invalid name is replaced by an empty name so the import
                     // still completes.
@@ -147,9 +146,7 @@ namespace DradeTia
         /// </summary>
         private void CheckIfOptionChanged()
         {
-            bool tmpChanged = false;
-            tmpChanged = tmpChanged || (TxBName.Text != CurrentDevice.CurrentPreset.Name);
-            optionChanged = tmpChanged;
+            optionChanged = TxBName.Text != CurrentDevice.CurrentPreset.Name;
             //Update save buttons
             BtnSave.IsEnabled = optionChanged;
         }
