@@ -9,8 +9,10 @@ namespace DradeTia.Views
     /// </summary>
     public class JogShuttleDialog : KnobDialog
     {
-        private static readonly int[] JogShuttlePositions = new int[] { 0x01 + 448, 0x6F + 320, 0x55 + 320, 0x02 + 448 }
-            .Concat(Enumerable.Range(0x81 + 448, 15)).ToArray();
+        private static readonly int[] JogShuttlePositions = new int[] {
+            DeviceConsts.D400Consts.IDEncoderJog + 448, DeviceConsts.D400Consts.IDKnobJogRight + 320,
+            DeviceConsts.D400Consts.IDKnobJogLeft + 320, DeviceConsts.D400Consts.IDEncoderShuttle + 448 }
+            .Concat(Enumerable.Range(DeviceConsts.D400Consts.IDKnobShuttleR7 + 448, 15)).ToArray();
 
         public JogShuttleDialog(D400 CurrentDevice) : base(CurrentDevice)
         {
