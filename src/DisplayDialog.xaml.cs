@@ -178,7 +178,7 @@ namespace DradeTia
         /// Skips the ValueChanged raised by loading, when the slider is disabled; the slider snaps
         /// to whole steps, so the cast loses nothing.
         /// </summary>
-        private void SldBrightnessLED2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        private void SldDropSpeed_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (!(sender as FrameworkElement).IsEnabled) return;
 

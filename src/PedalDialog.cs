@@ -142,19 +142,19 @@ namespace DradeTia
         private void CurrentDevice_MidiMessageReceived(MidiMessage Message)
         {
             // Data2 goes straight into PrBExpression, whose range is 0 to 127.
-            if(Message.Data1 == 0x07) //expression pedal
+            if(Message.Data1 == DeviceConsts.D400Consts.IDExpreschnPedal)
             {
                 this.PrBExpression.Value = Message.Data2;
             }
-            else if(Message.Data1 == 0x6C) //sustain pedal pressed
+            else if(Message.Data1 == DeviceConsts.D400Consts.IDKnobSustainPedal) //sustain pedal pressed
             {
                 if(Message.Data2 == 0x02)
                 {
-                    this.ElipSustainPressed.Fill = (Brush) Zeugs.BrushConnectedBlue;
+                    this.ElipSustainPressed.Fill = Zeugs.BrushConnectedBlue;
                 }
                 else
                 {
-                    this.ElipSustainPressed.Fill = (Brush) Zeugs.BrushConnectedGrey;
+                    this.ElipSustainPressed.Fill = Zeugs.BrushConnectedGrey;
                 }
             }
         }
@@ -192,11 +192,11 @@ namespace DradeTia
                 {
                     if(Message.Data[4] == 0x00)
                     {
-                        this.ElipSustainConnected.Fill = (Brush) Zeugs.BrushConnectedGrey;
+                        this.ElipSustainConnected.Fill = Zeugs.BrushConnectedGrey;
                     }
                     else
                     {
-                        this.ElipSustainConnected.Fill = (Brush) Zeugs.BrushConnectedBlue;
+                        this.ElipSustainConnected.Fill = Zeugs.BrushConnectedBlue;
                     }
                 }
             }
@@ -235,7 +235,7 @@ namespace DradeTia
             if(!(sender as FrameworkElement).IsEnabled)
                 return;
 
-            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, (byte)0x04 });
+            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, 0x04 });
             // This is the same code that LoadOptionsFromRaw maps back to Normally Closed.
             this.rawBankData[6] = 0x04;
         }
@@ -245,7 +245,7 @@ namespace DradeTia
             if(!(sender as FrameworkElement).IsEnabled)
                 return;
 
-            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, (byte)0x03 });
+            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, 0x03 });
             this.rawBankData[6] = 0x03;
         }
 
@@ -254,7 +254,7 @@ namespace DradeTia
             if(!(sender as FrameworkElement).IsEnabled)
                 return;
 
-            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, (byte)0x01 });
+            CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, 0x01 });
             this.rawBankData[6] = 0x01;
         }
 
@@ -272,7 +272,7 @@ namespace DradeTia
         {
             if(this.RadBtnSustainPlugnPlay.IsChecked.Value)
             {
-                CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, (byte)0x01 });
+                CurrentDevice.SendCommand(new byte[] { 0x26, 0xA2, 0x01 });
             }
             else
             {
