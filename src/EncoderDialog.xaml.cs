@@ -96,26 +96,26 @@ namespace DradeTia
             // once even if the dialog is opened again.
             if (LsBKnobs.ItemsSource == null)
             {
-                ICollectionView cvPersons = CollectionViewSource.GetDefaultView(CurrentDevice.Transport.lsRings);
-                if (cvPersons.GroupDescriptions.Count == 0)
+                ICollectionView cvRings = CollectionViewSource.GetDefaultView(CurrentDevice.Transport.lsRings);
+                if (cvRings.GroupDescriptions.Count == 0)
                 {
-                    cvPersons.GroupDescriptions.Add(new PropertyGroupDescription("GroupeName"));
+                    cvRings.GroupDescriptions.Add(new PropertyGroupDescription("GroupeName"));
                 }
-                LsBKnobs.ItemsSource = cvPersons;
+                LsBKnobs.ItemsSource = cvRings;
             }
             EnableConfigKnobs(true);
         }
 
         private void ComboBoxRingMode_Loaded(object sender, RoutedEventArgs e)
         {
-            (sender as System.Windows.Controls.ComboBox).ItemsSource = from RingLedMode removeRingMode in System.Enum.GetValues(typeof(RingLedMode))
-                                                                                    select removeRingMode;
+            (sender as System.Windows.Controls.ComboBox).ItemsSource = from RingLedMode ringMode in System.Enum.GetValues(typeof(RingLedMode))
+                                                                                    select ringMode;
         }
 
         private void ComboBoxEncoderSendMode_Loaded(object sender, RoutedEventArgs e)
         {
-            (sender as System.Windows.Controls.ComboBox).ItemsSource = from EncoderSendMode removeRingMode in System.Enum.GetValues(typeof(EncoderSendMode))
-                                                                       select removeRingMode;
+            (sender as System.Windows.Controls.ComboBox).ItemsSource = from EncoderSendMode sendMode in System.Enum.GetValues(typeof(EncoderSendMode))
+                                                                       select sendMode;
         }
 
         /// <summary>

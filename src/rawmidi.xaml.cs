@@ -30,7 +30,6 @@ namespace DradeTia
 
             InitializeComponent();
             TxBFilter.Text = "";
-            InitializeComponent();
             // LsFilter reads ChkSysEx, so filtering can run only after InitializeComponent has
             // created it. ls is still empty before this point.
             lsColl.Refresh();
@@ -142,7 +141,7 @@ namespace DradeTia
             lsColl.Refresh();
         }
 
-        private void BtnClear_Copy_Click(object sender, RoutedEventArgs e)
+        private void BtnApply_Click(object sender, RoutedEventArgs e)
         {
         }
 
