@@ -89,7 +89,7 @@ namespace DradeTia
 
             foreach (LedRingElement re in CurrentDevice.Transport.lsRings)
             {
-                re.LoadStuff(rawData);
+                re.LoadOptionsFromRaw(rawData);
             }
 
             // The default view is shared for the same collection, so the grouping is added only

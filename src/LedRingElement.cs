@@ -34,7 +34,7 @@ namespace DradeTia
         /// IndexOutOfRangeException is thrown. IDs not listed below keep their previous ring mode
         /// and enabled state.
         /// </summary>
-        public void LoadStuff(byte[] rawData)
+        public void LoadOptionsFromRaw(byte[] rawData)
         {
             // The send mode is in the top three bits of the byte at 0x200 + ID. Example: 0x65 &
             // 0xE0 = 0x60, shifted right by 5 gives 3.
