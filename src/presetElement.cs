@@ -23,9 +23,9 @@ namespace DradeTia
 
         public PresetElement()
         {
-            // Starts as the 0xFF padding of an empty name, so a preset never read has none.
+            // Starts as an empty name, so a preset never read has none.
             EncodedName = new byte[60];
-            for (int i = 0; i < EncodedName.Length; i++) { EncodedName[i] = 0xFF; }
+            SetName("");
         }
 
         public int ID { get; set; }
