@@ -79,15 +79,7 @@ namespace DradeTia
 
         void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.Cancelled)
-            {
-                ResetUI();
-                TxtNoInternet.Visibility = Visibility.Visible;
-                BtnTryAgain.Visibility = Visibility.Visible;
-                return;
-            }
-
-            if (e.Error != null)
+            if (e.Cancelled || e.Error != null)
             {
                 ResetUI();
                 TxtNoInternet.Visibility = Visibility.Visible;
